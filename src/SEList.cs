@@ -1,0 +1,29 @@
+// 効果音と音声の一覧: SEManager.seClip の番号
+public enum SEList
+{
+    Decide,
+    Cancel,
+    Hit,
+    Damage,
+    Item,
+    LifeUp,
+    SpeedUp,
+    PowerUp,
+    Cheer,
+    CheerMes0,
+    CheerMes1,
+    CheerMes2,
+    CheerMes3,
+    CheerMes4,
+    CheerMes5,
+    CheerMes6,
+    CheerMes7,
+    CheerMes8,
+    CheerMes9,
+    Kakashi,
+    Karami,
+    Noumiso,
+    Dead,
+    Okosanaide,
+    Batarian
+}
