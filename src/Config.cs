@@ -57,7 +57,7 @@ public class Config : MonoBehaviour
     public void Save()
     {
         // ファイルのパスの取得
-        string  path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData)
+        string  path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments)
             + "/evmera/sotd.ini";
         WritePrivateProfileString("sotd", "BGM", soundManager.GetBGMVolume().ToString(), path);
         WritePrivateProfileString("sotd", "SE", soundManager.GetSEVolume().ToString(), path);
@@ -136,6 +136,8 @@ public class Config : MonoBehaviour
             // 暗転具合を0.75秒かけて不透明にする
             fadeRect.GetComponent<Image>().DOColor(new Color(0.0f, 0.0f, 0.0f, 1.0f), 0.75f).OnComplete(() =>
             {
+                // タイトルで設定ファイルを読み直さない
+                Title.beforeConfigFlag = true;
                 // タイトルへ移動
                 SceneManager.LoadScene("Scenes/Title");
             });
