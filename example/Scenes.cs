@@ -64,6 +64,7 @@ public static class Scenes
         Collider reach = weaponHit.AddComponent<Collider>();
         reach.isTrigger = true;
         reach.radius = 1.5f;
+        weaponHit.AddComponent<WeaponHit>();
 
         player.scoreBoard = Make("ScoreBoard").AddComponent<Text>();
         player.gameOverText = Banner("GameOverText");

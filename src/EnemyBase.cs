@@ -124,7 +124,7 @@ public class EnemyBase : MonoBehaviour {
 	    		// An enemy that was just hit is still invincible and flying back, so bumping into
 	    		// it passes the damage on as a chain hit.
 	    		if (enemy.isInvincible) {
-	    			if (enemy.PutDamage(player.powerTime > 0.0f ? 2 : 1)){
+	    			if (PutDamage(player.powerTime > 0.0f ? 2 : 1)){
 		    			GameObject effect = GameObject.Instantiate(player.hitParticle, col.contacts[0].point, Quaternion.identity, col.gameObject.transform);
 						Destroy(effect, 1.0f);	
 	    			}

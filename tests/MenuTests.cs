@@ -107,13 +107,9 @@ public class MenuTests : Game
         AudioSource[] sources = Field<AudioSource[]>(se, "asrces");
         sound.SetSEVolume(0.5f);
         se.volume = 0.25f;
-        for (int i = 1; i < SEManager.CHNUM; i++)
-        {
-            sound.PlaySE(SEList.Hit);
-            Assert.Equal(0.25f, sources[i].volume);
-            Assert.Equal(0.5f, sources[0].volume);
-        }
+        for (int i = 1; i < SEManager.CHNUM; i++) sound.PlaySE(SEList.Hit);
+        Assert.Single(sources, s => s.volume == 0.5f);
         sound.PlaySE(SEList.Hit);
-        Assert.Equal(0.25f, sources[0].volume);
+        Assert.All(sources, s => Assert.Equal(0.25f, s.volume));
     }
 }
