@@ -59,8 +59,8 @@ public class Config : MonoBehaviour
         // ファイルのパスの取得
         string  path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments)
             + "/evmera/sotd.ini";
-        WritePrivateProfileString("sotd", "BGM", soundManager.GetBGMVolume().ToString(), path);
-        WritePrivateProfileString("sotd", "SE", soundManager.GetSEVolume().ToString(), path);
+        WritePrivateProfileString("sotd", "BGM", soundManager.GetBGMVolume().ToString(System.Globalization.CultureInfo.InvariantCulture), path);
+        WritePrivateProfileString("sotd", "SE", soundManager.GetSEVolume().ToString(System.Globalization.CultureInfo.InvariantCulture), path);
     }
 
     // Start is called before the first frame update

@@ -83,8 +83,8 @@ public class EnemyBase : MonoBehaviour {
 			}
 		}
 
-		// Moving under 0.01 units per frame counts as stuck; five seconds of that removes the
-		// enemy without scoring.
+		// Moving under 0.01 units per frame counts as stuck; five seconds of that in a row removes
+		// the enemy without scoring.
 		if(Vector3.Distance(transform.position, beforePos) < 0.01f){
 			lockTime += Time.deltaTime;
 
@@ -95,6 +95,8 @@ public class EnemyBase : MonoBehaviour {
 					Destroy(this.gameObject);
 				});
 			}
+		}else{
+			lockTime = 0f;
 		}
 		beforePos = transform.position;
 	}

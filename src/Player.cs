@@ -186,12 +186,12 @@ public class Player : MonoBehaviour {
 		       	}
 			}
 		} else if (playerMode == PlayerMode.GameOver) {
-            // GetButton, not GetButtonDown, so holding the button also leaves the screen; like the
-            // trial end, it may queue the fade more than once.
+            // GetButton, not GetButtonDown, so holding the button also leaves the screen; the mode
+            // leaves GameOver at once, so the fade is queued only once.
             if (Input.GetButton("Fire1") || Input.GetButton("Cancel")) {
             	soundManager.PlayBGM(BGMList.Stop);
+				playerMode = PlayerMode.None;
                 DOVirtual.DelayedCall(0.5f, ()=>{
-					playerMode = PlayerMode.None;
 					fadeRect.GetComponent<Image>().DOColor(new Color(0.0f, 0.0f, 0.0f, 1.0f), 0.75f).OnComplete(()=>{
 						SceneManager.LoadScene("Scenes/Title");
 					});

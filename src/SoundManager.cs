@@ -86,6 +86,7 @@ public class SoundManager : MonoBehaviour {
 
 		// With nothing playing, Stop only records -1 and does nothing else.
 		if (bgmNum != -1) {
+			DOTween.Kill(bgmSource);
 			bgmSource.clip = bgmClip[bgmNum];
 			bgmSource.volume = bgmVolume;//フェードした場合戻す
 			bgmSource.Play();//再生

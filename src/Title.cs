@@ -63,13 +63,13 @@ public class Title : MonoBehaviour
 
         // Falls back to "1.0" when the file or key is missing.
         GetPrivateProfileString("sotd", "BGM", "1.0", temp, temp.Capacity, fPath);
-        soundManager.SetBGMVolume(float.Parse(temp.ToString()));
+        soundManager.SetBGMVolume(float.Parse(temp.ToString(), System.Globalization.CultureInfo.InvariantCulture));
 
         temp = new StringBuilder();
         temp.Capacity = 256;
 
         GetPrivateProfileString("sotd", "SE", "1.0", temp, temp.Capacity, fPath);
-        soundManager.SetSEVolume(float.Parse(temp.ToString()));
+        soundManager.SetSEVolume(float.Parse(temp.ToString(), System.Globalization.CultureInfo.InvariantCulture));
     }
 
     public void onStart()

@@ -116,8 +116,16 @@ public class BattleTests : Game
         Assert.Equal(4, player.hitpoint);
         Assert.Equal(EnemyBase.EnemyMode.Knockback, zombie.enemyMode);
 
-        zombie.GetComponent<Rigidbody>().isKinematic = true;
-        Run(5.2f);
+        // Only five seconds stuck in a row count: stops with a move between them do not add up.
+        Rigidbody pinned = zombie.GetComponent<Rigidbody>();
+        pinned.isKinematic = true;
+        Run(3f);
+        pinned.isKinematic = false;
+        Run(0.2f);
+        pinned.isKinematic = true;
+        Run(3f);
+        Assert.False(zombie.isDead);
+        Run(2.2f);
         Assert.True(zombie.isDead);
         Run(1.1f);
         Assert.False(zombie);

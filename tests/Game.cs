@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -38,6 +39,15 @@ public abstract class Game
     {
         Host.Run(1, input);
         Host.Run(1);
+    }
+
+    // Runs a step on a system whose culture writes a comma for the decimal point.
+    protected static void InCommaCulture(Action step)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { step(); }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     protected static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();

@@ -15,7 +15,7 @@ public class MenuTests : Game
         Assert.Equal(1f, Sound.GetSEVolume());
 
         File.WriteAllText(iniPath, "[sotd]\nBGM=0.5\nSE=0.25\n");
-        Load("Scenes/Title");
+        InCommaCulture(() => Load("Scenes/Title"));
         Assert.Contains("Play Title 0.50", Log);
         Assert.Equal(0.25f, Sound.GetSEVolume());
         Run(1.1f);
@@ -62,7 +62,7 @@ public class MenuTests : Game
         Assert.Matches(@"PlayOneShot \w+ 0\.90", Log);
 
         Press("Vertical=-1");
-        Press("Submit");
+        InCommaCulture(() => Press("Submit"));
         Assert.Equal("[sotd]\nBGM=0.9\nSE=0.9\n", File.ReadAllText(iniPath));
 
         File.WriteAllText(iniPath, "[sotd]\nBGM=0.3\nSE=0.3\n");
