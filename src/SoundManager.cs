@@ -61,7 +61,7 @@ public class SoundManager : MonoBehaviour {
 		// Stop (value -1) with music playing fades it out over 1 s and leaves the source playing
 		// at zero volume.
 		if (bgmNo != -1) {
-			if (bgmNum == -1) {
+			if (bgm == BGMList.Stop) {
 				float fadeTime = 1.0f;
 
 				bgmSource.DOFade(0.0f, fadeTime);
@@ -85,7 +85,7 @@ public class SoundManager : MonoBehaviour {
 		bgmNo = bgmNum;
 
 		// With nothing playing, Stop only records -1 and does nothing else.
-		if (bgmNum != -1) {
+		if (bgm != BGMList.Stop) {
 			DOTween.Kill(bgmSource);
 			bgmSource.clip = bgmClip[bgmNum];
 			bgmSource.volume = bgmVolume;//フェードした場合戻す
