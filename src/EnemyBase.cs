@@ -62,8 +62,8 @@ public class EnemyBase : MonoBehaviour {
                 // Knockback speed ramps as p cubed over 0.125 s: at 0.0625 s p is 0.5 and speed is
                 // one eighth of the full length.
                 float p = knockbackTime / 0.125f;
-                float kn = (p*p*p);
-                rb.velocity = knockbackDir * knockbackLength * kn;
+                float power = (p*p*p);
+                rb.velocity = knockbackDir * knockbackLength * power;
             }
 		}else{
 			Vector3 expectedSpeed = (player.playerObject.transform.position - transform.position).normalized * 3.0f;

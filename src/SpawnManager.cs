@@ -99,15 +99,15 @@ public class SpawnManager : MonoBehaviour
 
     public void BossSpawn()
     {
-        GameObject tmp = Instantiate(particlePfb, bossPosition.position, Quaternion.identity);
+        GameObject particle = Instantiate(particlePfb, bossPosition.position, Quaternion.identity);
         player.soundManager.PlayBGM(BGMList.Stop);
         DOVirtual.DelayedCall(1f, () =>
         {
             player.soundManager.PlayBGM(BGMList.BossBattle);
             Instantiate(bossPfb, bossPosition.position, Quaternion.identity, bossParent);
-            tmp.transform.DOMoveY(-1f, 0.5f).SetEase(Ease.OutCirc).OnComplete(() =>
+            particle.transform.DOMoveY(-1f, 0.5f).SetEase(Ease.OutCirc).OnComplete(() =>
             {
-                Destroy(tmp);
+                Destroy(particle);
             });
         });
     }
@@ -115,15 +115,15 @@ public class SpawnManager : MonoBehaviour
     public void Spawn()
     {
         int i = Random.Range(0, spawnPosition.Count);
-        GameObject tmp = Instantiate(particlePfb, spawnPosition[i].position, Quaternion.identity);
+        GameObject particle = Instantiate(particlePfb, spawnPosition[i].position, Quaternion.identity);
         // The captured i makes the enemy appear at the same point as its particle. The particle
         // then sinks to world y -1 and is destroyed.
         DOVirtual.DelayedCall(1f, () =>
         {
             Instantiate(pfb, spawnPosition[i].position, Quaternion.identity, enemyParent);
-            tmp.transform.DOMoveY(-1f, 0.5f).SetEase(Ease.OutCirc).OnComplete(() =>
+            particle.transform.DOMoveY(-1f, 0.5f).SetEase(Ease.OutCirc).OnComplete(() =>
             {
-                Destroy(tmp);
+                Destroy(particle);
             });
         });
     }
